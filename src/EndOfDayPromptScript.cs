@@ -12,6 +12,6 @@ public class EndOfDayPromptScript : MonoBehaviour {
 	}
 	public void Continue()
 	{
-		Destroy (this);
+		Destroy (gameObject);
 	}
 }

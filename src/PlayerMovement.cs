@@ -71,6 +71,7 @@ public class PlayerMovement : MonoBehaviour {
             MaxStamina = gameRules.MaxStamina;
             CurrentStamina = MaxStamina;
             EnterHomeDist = gameRules.HomeEnterDist;
+            GetComponent<Humanoid>().Pattern = gameRules.PlayerInitialPatID;
         }
         
 
