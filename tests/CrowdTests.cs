@@ -112,6 +112,6 @@ public class CrowdTests : City
 	{
 		Frames(30, "Horizontal=1");
 		Vector3 facing = Player.GetComponent<Humanoid>().Animator.transform.forward;
-		Assert.True(Vector3.Distance(Camera.main.transform.forward, facing) < 1e-4f);
+		Assert.True((Camera.main.transform.forward - facing).magnitude < 1e-4f);
 	}
 }

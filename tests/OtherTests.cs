@@ -67,9 +67,9 @@ public class OtherTests : City
 		Assert.Equal(Enumerable.Range(0, 10), Enumerable.Range(0, 500).Select(i => statistics.GetRandomPattern()).Distinct().OrderBy(p => p));
 		statistics.UpdateProbablilities(12, 50);
 		Assert.All(statistics.PatternsProbability, weight => Assert.Equal(10, weight));
-		statistics.UpdateProbablilities(3, 50);
-		Assert.Equal(new[] { -15, -15, 10, 60 }, statistics.PatternsProbability.Take(4));
-		Assert.True(Enumerable.Range(0, 500).Count(i => statistics.GetRandomPattern() == 3) > 200);
+		statistics.UpdateProbablilities(3, 10);
+		Assert.Equal(new[] { 5, 5, 10, 20 }, statistics.PatternsProbability.Take(4));
+		Assert.InRange(Enumerable.Range(0, 1000).Count(i => statistics.GetRandomPattern() == 3), 150, 250);
 	}
 
 	[Fact]
