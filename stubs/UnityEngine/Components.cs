@@ -52,9 +52,8 @@ namespace UnityEngine
 	public class LineRenderer : Renderer
 	{
 		public Material material;
-		private Vector3[] positions = new Vector3[2];
 
-		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
+		public void SetPosition(int index, Vector3 position) { }
 		public void SetWidth(float start, float end) { }
 	}
 
@@ -65,10 +64,8 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		private readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-
 		public Material(Shader shader) { name = shader.name; }
-		public void SetColor(string propertyName, Color color) { colors[propertyName] = color; }
+		public void SetColor(string propertyName, Color color) { }
 	}
 
 	public class Animator : Behaviour { }
