@@ -119,7 +119,7 @@ public class Citizen : MonoBehaviour
 			case State.Entering:
 			case State.Walking:
 			case State.Exiting:
-				if (agent.pathStatus == NavMeshPathStatus.PathComplete && agent.remainingDistance < 0.33f)
+				if (!agent.pathPending && agent.pathStatus == NavMeshPathStatus.PathComplete && agent.remainingDistance < 0.33f)
 					DestroyObject(gameObject);
 				break;
 		}

@@ -62,7 +62,7 @@ public class FollowScript : MonoBehaviour {
 		{
 			rigidBody.isKinematic = true;
 			rigidBody.freezeRotation = false;
-			if (agent.path.status == NavMeshPathStatus.PathComplete && agent.remainingDistance < 0.1)
+			if (!agent.pathPending && agent.path.status == NavMeshPathStatus.PathComplete && agent.remainingDistance < 0.1)
 			{
 				toBeDestroyed = 60;
 				agent.enabled = false;

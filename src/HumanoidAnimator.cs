@@ -181,6 +181,7 @@ public class HumanoidAnimator : MonoBehaviour {
 
                     NewStandingSprite = NewAnimation[0];
                     newName = SelectedAnimation;
+                    LastDirection = newDirection;
                     if (direction.x > 0) {
                         shouldFlip = !shouldFlip;
                     }

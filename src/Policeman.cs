@@ -418,7 +418,7 @@ public class Policeman : MonoBehaviour
             agent.SetDestination(following.transform.position);
         }
 
-        if (agent.pathStatus == NavMeshPathStatus.PathComplete
+        if (!agent.pathPending && agent.pathStatus == NavMeshPathStatus.PathComplete
             &&
             Mathf.Max(agent.remainingDistance, following != null ? (transform.position - following.transform.position).magnitude : 0) < 0.33f * (following!=null?2:1)
             )

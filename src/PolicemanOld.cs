@@ -77,7 +77,7 @@ public class PolicemanOld : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        if (agent.path.status == NavMeshPathStatus.PathComplete && agent.remainingDistance < 0.1 && CurrentWaypoint != null)
+        if (!agent.pathPending && agent.path.status == NavMeshPathStatus.PathComplete && agent.remainingDistance < 0.1 && CurrentWaypoint != null)
         {
             CurrentWaypoint = CurrentWaypoint.GetRandomSuccessor();
             OnValidate();

@@ -91,6 +91,13 @@ public class CrowdTests : City
 		Assert.NotEqual("hatoff_0", sprite.sprite.name);
 		Frames(12);
 		Assert.StartsWith("walk_", sprite.sprite.name);
+		// standing and turned away from where he last walked, the animation still runs on
+		policeman.GetComponent<NavMeshAgent>().Stop();
+		policeman.transform.rotation = Quaternion.LookRotation(-policeman.transform.forward);
+		policeman.PlayAnimation("hatoff", 1);
+		Frames(21);
+		Assert.StartsWith("hatoff_", sprite.sprite.name);
+		Assert.NotEqual("hatoff_0", sprite.sprite.name);
 	}
 
 	[Fact]

@@ -180,6 +180,7 @@ namespace UnityEngine
 
 		public Vector3 destination { get { return _destination; } set { SetDestination(value); } }
 		public NavMeshPathStatus pathStatus { get { return NavMeshPathStatus.PathComplete; } }
+		public bool pathPending { get { return false; } } // straight lines are found at once
 		public NavMeshPath path { get { return new NavMeshPath(); } }
 		public float remainingDistance
 		{
