@@ -318,7 +318,7 @@ public class FieldOfVision : MonoBehaviour
 
 		public override int GetHashCode()
 		{
-			return ((UnityEngine.Object)Object).GetHashCode();
+			return Object.GetHashCode();
 		}
 		public override bool Equals(object obj)
 		{

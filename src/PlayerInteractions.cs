@@ -41,12 +41,11 @@ public class PlayerInteractions : MonoBehaviour {
 
 
 	public void ChangePattern() {
-        var mySprite = GetComponent<Humanoid>();
-        if (mySprite != null) {
-            var myHumanoid = mySprite.GetComponent<Humanoid>();
+        var myHumanoid = GetComponent<Humanoid>();
+        if (myHumanoid != null) {
             myHumanoid.Pattern = canvas.selectedPatternID;
             foreach(Policeman policeman in PolicemenSeeingHim) {
-    			policeman.SeeingPlayerChangingPattern(mySprite.Pattern);
+    			policeman.SeeingPlayerChangingPattern(myHumanoid.Pattern);
     		}
             if (SeenByPolicemen > 0) {
                 PoliceMan.SpawnPolicemenChange(transform.position, myHumanoid.Pattern);
@@ -58,12 +57,11 @@ public class PlayerInteractions : MonoBehaviour {
 	}
 	
 	public void ChangePattern(int whichPattern) {
-        var mySprite = GetComponent<Humanoid>();
-        if (mySprite != null) {
-            var myHumanoid = mySprite.GetComponent<Humanoid>();
+        var myHumanoid = GetComponent<Humanoid>();
+        if (myHumanoid != null) {
             myHumanoid.Pattern = canvas.UsedPatternsID[whichPattern];
             foreach(Policeman policeman in PolicemenSeeingHim) {
-                policeman.SeeingPlayerChangingPattern(mySprite.Pattern);
+                policeman.SeeingPlayerChangingPattern(myHumanoid.Pattern);
             }
             if (SeenByPolicemen> 0) {
                 PoliceMan.SpawnPolicemenChange(transform.position, myHumanoid.Pattern);
@@ -99,18 +97,17 @@ public class PlayerInteractions : MonoBehaviour {
 			poster.SprayIt();
             
 			if (PolicemenSeeingHim.Count > 0) {
-				var mySprite = GetComponent<Humanoid>();
-				if (mySprite == null) {
+				var myHumanoid = GetComponent<Humanoid>();
+				if (myHumanoid == null) {
 					Debug.LogError("TrySpray, unable to get humanoid on player.");
 				}
-                var myHumanoid = mySprite.GetComponent<Humanoid>();
 
 				PoliceMan.SpawnPolicemenSpraying(transform.position, myHumanoid.Pattern);
 
 				poster.Reported = true;
 				
 				foreach(Policeman policeman in PolicemenSeeingHim) {
-	    			policeman.SeeingPlayerChangingPattern(mySprite.Pattern);
+	    			policeman.SeeingPlayerChangingPattern(myHumanoid.Pattern);
 	    		}
 			}
 		}

@@ -53,9 +53,7 @@ public class PlayerMovement : MonoBehaviour {
         CurrentSpeed = 0f;
         rPost = 9f;
 
-        GameObject TempGameObject;
-        TempGameObject = GameObject.FindGameObjectWithTag("GameRules");
-        GameRulesScript gameRules = TempGameObject.GetComponent<GameRulesScript>();
+        GameRulesScript gameRules = GameObject.FindGameObjectWithTag("GameRules").GetComponent<GameRulesScript>();
         canvas = GameObject.FindGameObjectWithTag("MainMenu").GetComponent<canvasController>();
         if (gameRules == null)
         {

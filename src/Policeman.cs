@@ -181,10 +181,9 @@ public class Policeman : MonoBehaviour
             PosterScript poster = go.GetComponent<PosterScript>();
             if (poster != null && poster.Sprayed && !poster.Reported)
             {
-                PolicemenManager manager = Manager.GetComponent<PolicemenManager>();
-                if (manager == null)
+                if (Manager == null)
                     Debug.Log("Policeman: Vision_ObjectEneters:I didnt find police manager.");
-                manager.SpawnPolicemenPoster(transform.position);
+                Manager.SpawnPolicemenPoster(transform.position);
                 poster.Reported = true;
             }
             return;

@@ -53,7 +53,6 @@ public class PolicemanOld : MonoBehaviour {
             if (Vector3.Dot(ray, direction) > Mathf.Sqrt(2) / 2)
             {
                 RaycastHit hit;
-                RaycastHit[] all = Physics.RaycastAll(transform.position, direction);
                Physics.Raycast(transform.position, direction, out hit);
                 if (hit.collider.gameObject == go)
                 {
