@@ -366,7 +366,7 @@ public class FieldOfVisionDirectionCheck : MonoBehaviour
 		set
 		{
 			if (Owner != null)
-				transform.RotateAround(transform.parent.position, new Vector3(0, 1, 0), value - _rotation);
+				transform.RotateAround(transform.parent.position, Vector3.up, value - _rotation);
 			_rotation = value;
 		}
 	}
@@ -384,7 +384,7 @@ public class FieldOfVisionDirectionCheck : MonoBehaviour
 			transform.localScale = new Vector3(value, 1, value);
 			transform.localRotation = Quaternion.identity;
 			if (Owner != null)
-				transform.RotateAround(transform.parent.position, new Vector3(0, 1, 0), _rotation);
+				transform.RotateAround(transform.parent.position, Vector3.up, _rotation);
 			_size = value;
 		}
 	}
@@ -406,7 +406,7 @@ public class FieldOfVisionDirectionCheck : MonoBehaviour
 	private void Start()
 	{
 		Owner = GetComponentInParent<FieldOfVision>();
-		transform.RotateAround(transform.parent.position, new Vector3(0, 1, 0), _rotation);
+		transform.RotateAround(transform.parent.position, Vector3.up, _rotation);
 	}
 
 	private void OnTriggerEnter(Collider other)

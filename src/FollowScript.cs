@@ -66,7 +66,7 @@ public class FollowScript : MonoBehaviour {
 			{
 				toBeDestroyed = 60;
 				agent.enabled = false;
-				rigidBody.transform.localPosition = new Vector3(0, 0, 0);
+				rigidBody.transform.localPosition = Vector3.zero;
 			}
 		}
 	}
