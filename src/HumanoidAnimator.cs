@@ -4,7 +4,7 @@ public class HumanoidAnimator : MonoBehaviour {
     private enum Direction {
         None, West, East, North, South
     }
-    public const float FPS = 1f / 12f;
+    public const float FrameDuration = 1f / 12f;
     [SerializeField]
     private string _spriteID;
 
@@ -252,13 +252,13 @@ public class HumanoidAnimator : MonoBehaviour {
         {
             if (CurrentAnimationName != null || movementDelta > 0.01) {
                 timeAccumulator += Time.deltaTime * ((CurrentAnimationName != null) ?
-                    (SelectedAnimationSpeed * CurrentAnimation.Length) * FPS
+                    (SelectedAnimationSpeed * CurrentAnimation.Length) * FrameDuration
                     :
                     (Mathf.Sqrt(movementDelta) * 0.8f) * 100 / CurrenStandingSprite.rect.width);
-                while (timeAccumulator > FPS) {
+                while (timeAccumulator > FrameDuration) {
                     CurrentAnimationFrame = (CurrentAnimationFrame + 1) % CurrentAnimation.Length;
                     SpriteRenderer.sprite = CurrentAnimation[CurrentAnimationFrame];
-                    timeAccumulator -= FPS;
+                    timeAccumulator -= FrameDuration;
                 }
             } else {
                 SpriteRenderer.sprite = CurrenStandingSprite;
