@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// jobs 10 and 11: crowd and sprites
+// Crowd and sprites
 public class CrowdTests : City
 {
 	static GameObject[] Citizens { get { return GameObject.FindGameObjectsWithTag("Crowd"); } }

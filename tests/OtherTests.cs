@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// jobs 12 to 15: tuning keys and music, city statistics, FollowScript, PolicemanOld and CrowdMember
+// Tuning keys and music, city statistics, FollowScript, PolicemanOld and CrowdMember
 public class OtherTests : City
 {
 	PlayerMovement Movement { get { return Player.GetComponent<PlayerMovement>(); } }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// jobs 1 to 5: start-up, walk and run, change pattern, spray, go home
+// Start-up, walk and run, change pattern, spray, go home
 public class PlayerTests : City
 {
 	PlayerMovement Movement { get { return Player.GetComponent<PlayerMovement>(); } }

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// jobs 6 to 9: patrol, vision, pursuit and frisk, poster report
+// Patrol, vision, pursuit and frisk, poster report
 public class PoliceTests : City
 {
 	PlayerInteractions Interactions { get { return Player.GetComponent<PlayerInteractions>(); } }
